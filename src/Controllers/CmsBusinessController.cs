@@ -1,0 +1,69 @@
+using BelraNo.Cms.Data.Dtos;
+using BelraNo.Cms.Data.Vos;
+using BelraNo.Cms.Services;
+using BelraNo.UnifyResult;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Mvc;
+
+namespace BelraNo.Cms.Controllers
+{
+    /// <summary>
+    /// Public business routes under "business/", serving the job-posting data.
+    /// </summary>
+    [Route("business")]
+    [ApiDescriptionSettings(Order = 998)]
+    public class CmsBusinessController : ControllerBase
+    {
+        /// <summary>
+        /// Site content service that every action below delegates to.
+        /// </summary>
+        private readonly ISiteContentService dr;
+
+        public CmsBusinessController(ISiteContentService siteContentService) => this.dr = siteContentService;
+
+        /// <summary>
+        /// Returns every job category wrapped in a result with code 200.
+        /// </summary>
+        [HttpGet("recruitment/jobtypes")]
+        public async Task<RESTfulResult<List<JobTypeDto>>> GetJobTypes() => new RESTfulResult<List<JobTypeDto>>()
+        {
+            Code = 200,
+            Data = await this.dr.GetJobTypes(),
+        };
+        
+        /// <summary>
+        /// Regions offered for filtering job postings.
+        /// </summary>
+        [HttpGet("recruitment/regions")]
+        public async Task<RESTfulResult<List<RegionDto>>> GetRecruitmentRegions()
+        {
+            var result = await dr.GetRecruitmentRegions();
+
+            return new RESTfulResult<List<RegionDto>>()
+            { 
+                Code = StatusCodes.Status200OK,
+                Data = result
+            };
+        }
+
+        /// <summary>
+        /// POST so the filter and paging arguments travel in the body as a RecruitmentVo.
+        /// </summary>
+        [HttpPost("recruitment/list")]
+        public async Task<RESTfulResult<List<RecruitmentDto>>> GetRecruitmentList(
+            [FromBody]RecruitmentVo data)
+        {
+            // The service returns the total match count together with the current page of rows.
+            var (count, result) = await dr.GetRecruitmentList(data);
+
+            // TotalRecCount carries the full count, not the page length, so clients can compute
+            // the page count.
+            return new RESTfulResult<List<RecruitmentDto>>()
+            {
+                Code = 200,
+                TotalRecCount =  count,
+                Data =result,
+            };
+        }
+    }
+}

@@ -1,0 +1,54 @@
+using System.Reflection;
+using BelraNo.Database.Migration;
+using SqlSugar;
+using PartType = BelraNo.Cms.Data.Entity.PartType;
+
+namespace BelraNo.Cms;
+
+[AppModuleName("CMS 内容管理系统")]
+public class DatabaseMigrationService : AbsDatabaseMigrationService
+{
+    /// <summary>
+    /// Seeds the section types only when their table does not exist yet, so later edits to these
+    /// rows are never overwritten.
+    /// </summary>
+    public override Task Handle(ISqlSugarClient db)
+    {
+        //文章类别初始化
+        var s = typeof(PartType).GetCustomAttribute<SugarTable>();
+        // Without a SugarTable attribute the table name is unknown and seeding is skipped.
+        if (s is not null)
+        {
+            var isTable = db.DbMaintenance.IsAnyTable(s.TableName);
+            if (!isTable)
+            {
+                // The ids are fixed and OffIdentity inserts them as given, because other data
+                // refers to these type ids directly.
+                db.Insertable(new List<PartType>()
+                {
+                    new PartType()
+                    {
+                        Id = 1,
+                        Desc = "外链菜单"
+                    },
+                    new PartType
+                    {
+                        Id = 2,
+                        Desc = "图文",
+                        ContentPublishService =
+                            "BelraNo.Cms.ContentMan.Publish.ArticleContentPublishService"
+                    },
+                    new PartType()
+                    {
+                        Id = 3,
+                        Desc = "菜单",
+                    }
+                }).OffIdentity().ExecuteCommand();
+            }
+        }
+
+        // The base migration runs after the check, so the seed still sees the table as missing on
+        // first run.
+        return base.Handle(db);
+    }
+}
