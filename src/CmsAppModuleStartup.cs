@@ -26,6 +26,10 @@ public class CmsAppModuleStartup : IAppModuleStartup
         services.AddTransient<BelraNo.Cms.Services.ICmsPartService, BelraNo.Cms.Services.PartServiceImpl>();
         services.AddTransient<BelraNo.Cms.Services.ICmsArticleService, BelraNo.Cms.Services.ArticleServiceImpl>();
         services.AddTransient<BelraNo.Cms.Publish.IContentPublishService, BelraNo.Cms.ContentMan.Publish.ArticleContentPublishService>();
+        services.AddTransient<BelraNo.Cms.Services.IAdvertisingService, BelraNo.AppStatistics.AppCms.Services.AdvertisingServiceImpl>();
+        // The resource manager works on the template folder under the resource root.
+        services.AddTransient<BelraNo.Cms.Services.IResourceService>(_ =>
+            new BelraNo.Cms.Services.ResourceServiceImpl(MkApp.GetOptions<CmsSettingsOptions>().TemplateDir));
         // Hooks the CMS into the request pipeline through a startup filter, since Configure is
         // empty.
         services.AddTransient<IStartupFilter, CmsStartupFilter>();

@@ -22,6 +22,7 @@ public class DatabaseMigrationService : AbsDatabaseMigrationService
             var isTable = db.DbMaintenance.IsAnyTable(s.TableName);
             if (!isTable)
             {
+                db.CodeFirst.InitTables(typeof(PartType));
                 // The ids are fixed and OffIdentity inserts them as given, because other data
                 // refers to these type ids directly.
                 db.Insertable(new List<PartType>()
@@ -47,8 +48,8 @@ public class DatabaseMigrationService : AbsDatabaseMigrationService
             }
         }
 
-        // The base migration runs after the check, so the seed still sees the table as missing on
-        // first run.
+        // The part type table is created just before its seed on a first run; the base migration
+        // then creates the tables that are still missing.
         return base.Handle(db);
     }
 }

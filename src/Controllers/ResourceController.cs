@@ -79,7 +79,8 @@ namespace BelraNo.Cms.Controllers
             })!;
         }
 
-        [HttpGet]
+        [HttpGet("download-resource")]
+        [ActionName("download-resource")]
         public IActionResult DownloadResource(string filePath)
         {
             filePath = WebUtility.UrlDecode(filePath);

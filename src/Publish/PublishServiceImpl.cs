@@ -15,18 +15,18 @@ namespace BelraNo.Cms.Publish;
 
 public class PublishServiceImpl : IPublishService
 {
-    protected static ISqlSugarClient DbClient => SysaLio.GetRequiredService<SqlSugarClient>();
+    protected static ISqlSugarClient DbClient => MkApp.GetRequiredService<SqlSugarClient>();
 
-    protected static Services.ICmsPartService PartService => SysaLio.GetRequiredService<Services.ICmsPartService>();
+    protected static Services.ICmsPartService PartService => MkApp.GetRequiredService<Services.ICmsPartService>();
 
     /// <summary>
-    /// Searches every assembly in SysaLio.Assemblies for the full type name and builds a new
+    /// Searches every assembly in MkApp.Assemblies for the full type name and builds a new
     /// instance of the first match on each call, so the type needs a public parameterless
     /// constructor. Returns null when no assembly has the type, or when the first match does not
     /// implement IContentPublishService.
     /// </summary>
     static IContentPublishService? GetContentPublishServiceType(string? fullTypeDesc)
-        => (from type in SysaLio.Assemblies.Select(assembly => assembly.GetType(fullTypeDesc)).OfType<Type>()
+        => (from type in MkApp.Assemblies.Select(assembly => assembly.GetType(fullTypeDesc)).OfType<Type>()
             select Activator.CreateInstance(type) as IContentPublishService).FirstOrDefault();
 
     #region 发布栏目封面页
@@ -38,13 +38,13 @@ public class PublishServiceImpl : IPublishService
         {
             var template = data.CoverTemplate!;
             // Each localized field uses the language column value when it is present and falls
-            // back to the section's own field otherwise. Title is taken from the localized Desc
+            // back to the section's own field otherwise. Title is taken from the localized Title
             // column.
             PageModel model = new()
             {
                 BasePath = basePath ?? "",
                 PartId = data.Id,
-                Title = PublishHelper.GetLangColumnValue(data, nameof(Part.Desc), languageId)?.ToString() ?? data.Title,
+                Title = PublishHelper.GetLangColumnValue(data, nameof(Part.Title), languageId)?.ToString() ?? data.Title,
                 Keywords = PublishHelper.GetLangColumnValue(data, nameof(Part.SeoKeywords), languageId)?.ToString() ?? data.SeoKeywords,
                 Desc = PublishHelper.GetLangColumnValue(data, nameof(Part.SeoDesc), languageId)?.ToString() ?? data.SeoDesc,
                 Content = PublishHelper.GetLangColumnValue(data, nameof(Part.Content), languageId)?.ToString() ?? data.Content ?? "",
@@ -68,7 +68,7 @@ public class PublishServiceImpl : IPublishService
         // The database stores the prefixed path, while the static file is written under the
         // unprefixed accessPath.
         string accessPath = PublishHelper.CreatePartAccessPath(data.CoverRouter, data.Id, options, languageId);
-        string absAccessPath = options.RoutePrefix + accessPath;
+        string absAccessPath = (options.RoutePrefix + accessPath).ToWebAccessPath();
 
         (var instance, string fieldName) = PublishHelper.SetLangColumnValue(new Part(), nameof(Part.CoverUrl), languageId, absAccessPath);
         // The publish time is taken here, before rendering, so it is the moment the unit was
@@ -145,7 +145,7 @@ public class PublishServiceImpl : IPublishService
             {
                 BasePath = basePath ?? "",
                 PartId = data.Id,
-                Title = PublishHelper.GetLangColumnValue(data, nameof(Part.Desc), languageId)?.ToString() ?? data.Title,
+                Title = PublishHelper.GetLangColumnValue(data, nameof(Part.Title), languageId)?.ToString() ?? data.Title,
                 Keywords = PublishHelper.GetLangColumnValue(data, nameof(Part.SeoKeywords), languageId)?.ToString() ?? data.SeoKeywords,
                 Desc = PublishHelper.GetLangColumnValue(data, nameof(Part.SeoDesc), languageId)?.ToString() ?? data.SeoDesc,
                 Content = PublishHelper.GetLangColumnValue(data, nameof(Part.Content), languageId)?.ToString() ?? data.Content ?? "",
@@ -212,7 +212,7 @@ public class PublishServiceImpl : IPublishService
                         // always points to the first page.
                         if (pageNo == 1)
                         {
-                            string absAccessPath = options.RoutePrefix + accessPath;
+                            string absAccessPath = (options.RoutePrefix + accessPath).ToWebAccessPath();
                             (var instance, string fieldName) = PublishHelper.SetLangColumnValue(new Part(), nameof(Part.ListUrl), languageId, absAccessPath);
                             instance.PublishTime = DateTime.Now;
 
@@ -243,7 +243,7 @@ public class PublishServiceImpl : IPublishService
         CmsSettingsOptions? options = null,
         bool isCompulsion = false)
     {
-        options ??= SysaLio.GetOptions<CmsSettingsOptions>();
+        options ??= MkApp.GetOptions<CmsSettingsOptions>();
         // Only language 0 is published here.
         List<int> languageIdList = [0];
 
@@ -339,7 +339,7 @@ public class PublishServiceImpl : IPublishService
     public async Task PublishContent(long? partId, long? contentId,
         CmsSettingsOptions? options, bool isCompulsion = false)
     {
-        options ??= SysaLio.GetOptions<CmsSettingsOptions>();
+        options ??= MkApp.GetOptions<CmsSettingsOptions>();
 
         var partList = await DbClient.Queryable<Part>()
             .OrderBy(data => data.SortNo)
@@ -368,11 +368,11 @@ public class PublishServiceImpl : IPublishService
     /// </summary>
     public Task PublishAssets()
     {
-        var options = SysaLio.GetOptions<CmsSettingsOptions>();
+        var options = MkApp.GetOptions<CmsSettingsOptions>();
         // Source and target folders are both the skin-named subfolder, so only the current skin's
         // assets are copied.
-        var srcPath = Path.Combine(SysaLio.GetResourcePath(options.TemplateDir), options.SkinName);
-        var distPath = Path.Combine(SysaLio.GetResourcePath(options.PublishDirName), options.SkinName);
+        var srcPath = Path.Combine(MkApp.GetResourcePath(options.TemplateDir), options.SkinName);
+        var distPath = Path.Combine(MkApp.GetResourcePath(options.PublishDirName), options.SkinName);
         ViewTemplateHelper.CopyAssets(srcPath, distPath);
         return Task.CompletedTask;
     }
@@ -383,7 +383,7 @@ public class PublishServiceImpl : IPublishService
         long partId, long contentId, 
         CmsSettingsOptions? options)
     {
-        options ??= SysaLio.GetOptions<CmsSettingsOptions>();
+        options ??= MkApp.GetOptions<CmsSettingsOptions>();
 
         var partList = await DbClient.Queryable<Part>()
             .OrderBy(data => data.SortNo)

@@ -15,7 +15,7 @@ namespace BelraNo.Cms.Services
         public string ResolvePath(string path = "")
         {
             var computPaths = RootPath.Split("/").Concat(path.Split("/").Where(segment => segment != ".."));
-            var completePath = SysaLio.GetResourceRoot();
+            var completePath = MkApp.GetResourceRoot();
             foreach (var compluePath in computPaths)
             {
                 completePath = Path.Combine(completePath, compluePath);

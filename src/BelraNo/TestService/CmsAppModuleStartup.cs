@@ -1,4 +1,4 @@
-using CALNELIA.AppCms.Services;
+using BelraNo.AppStatistics.AppCms.Services;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.Extensions.DependencyInjection;
@@ -15,7 +15,7 @@ public class CmsAppModuleStartup:IAppModuleStartup
     public void ConfigureServices(IServiceCollection services)
     {
         // Runs before any registration, so custom SQL functions exist before services use them.
-        CmsSqlFunc.Init();
+        CmsSqlFunc.RegisterCmsSqlFunc();
         services.AddConfigurableOptions<CmsSettingsOptions>();
         // One shared publisher serves all requests, unlike the transient services below.
         services.AddSingleton<IPublishService,PublishServiceImpl>();

@@ -10,7 +10,6 @@ using BelraNo.Cms.Publish.Bo;
 using BelraNo.Cms.ViewTemplate;
 using BelraNo.Cms.ViewTemplate.Models;
 using BelraNo.FriendlyException;
-using BelraNo.Ms.Service.Cms;
 using SqlSugar;
 
 namespace BelraNo.Cms.ContentMan.Publish;

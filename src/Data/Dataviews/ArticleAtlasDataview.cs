@@ -8,7 +8,7 @@ namespace BelraNo.Cms.Data.Dataviews;
 /// 文章图集
 /// </summary>
 [Dataview(Title = "文章图集", Alias = "aa")]
-public class ArticleAtlasDataview : CmsArticleAtlasEntity
+public class ArticleAtlasDataview : ArticleAtlas
 {
 
 }

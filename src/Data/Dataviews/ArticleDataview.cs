@@ -8,11 +8,11 @@ namespace BelraNo.Cms.Data.Dataviews;
 /// 文章记录
 /// </summary>
 [Dataview(Title = "文章", Alias = "ca")]
-[LeftJoin(Expr = "pcp.Id==ca.CmsPartId", Alias = "pcp", Type = typeof(CmsPartEntity))]
+[LeftJoin(Expr = "pcp.Id==ca.CmsPartId", Alias = "pcp", Type = typeof(Part))]
 [LeftJoin(Expr = "m.Id==ca.Modifier", Alias = "m", Type = typeof(MsAccount))]
 [CascadeDelete(Name = "Atlas")]
 [CascadeSave(Name = "Atlas")]
-public class ArticleDataview : CmsArticleEntity
+public class ArticleDataview : Article
 {
     /// <summary>
     /// Left join on the section, so this stays null when the article has no matching section.

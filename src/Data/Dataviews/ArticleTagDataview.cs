@@ -8,7 +8,7 @@ namespace BelraNo.Cms.Data.Dataviews;
 /// 文章标签关联
 /// </summary>
 [Dataview(Title = "文章标签关联", Alias = "ag")]
-public class ArticleTagDataview : CmsArticleTagEntity
+public class ArticleTagDataview : ArticleTag
 {
 
 }

@@ -7,10 +7,10 @@ namespace BelraNo.Cms.Data.Dataviews;
 /// 栏目记录
 /// </summary>
 [Dataview(Title = "栏目", Alias = "cp")]
-[LeftJoin(Expr = "cpt.Id==cp.CmsPartTypeId", Alias = "cpt", Type = typeof(CmsPartTypeEntity))]
-[LeftJoin(Expr = "cca.Id==cp.CmsCoverArticleId", Alias = "cca", Type = typeof(CmsArticleEntity))]
-[LeftJoin(Expr = "pcp.Id==cp.ParentId", Alias = "pcp", Type = typeof(CmsPartEntity))]
-public class PartDataview : CmsPartEntity
+[LeftJoin(Expr = "cpt.Id==cp.CmsPartTypeId", Alias = "cpt", Type = typeof(PartType))]
+[LeftJoin(Expr = "cca.Id==cp.CmsCoverArticleId", Alias = "cca", Type = typeof(Article))]
+[LeftJoin(Expr = "pcp.Id==cp.ParentId", Alias = "pcp", Type = typeof(Part))]
+public class PartDataview : Part
 {
     /// <summary>
     /// Null for top-level sections, because the parent join is a left join.

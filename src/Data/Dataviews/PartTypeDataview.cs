@@ -8,7 +8,7 @@ namespace BelraNo.Cms.Data.Dataviews;
 /// 栏目类型
 /// </summary>
 [Dataview(Title = "栏目类型", Alias = "pt")]
-public class PartTypeDataview : CmsPartTypeEntity
+public class PartTypeDataview : PartType
 {
 
 }

@@ -1,5 +1,4 @@
 using BelraNo.Dataview;
-using BelraNo.Dataview.Options;
 
 namespace BelraNo.Cms.Data.Entity;
 

@@ -1,4 +1,3 @@
-using BelraNo.Dataview.Attributes;
 
 namespace BelraNo.Cms.Data.Entity;
 

@@ -155,4 +155,23 @@ public class PublishHelper
         // Returns null when the type has no property with that name.
         return prop?.GetValue(instance);
     }
+
+    /// <summary>
+    /// 用多语言列的值覆盖对象的同名字符串属性，多语言值为空时保留默认语言的值
+    /// </summary>
+    /// <param name="dto">默认语言的对象</param>
+    /// <param name="instance">实体</param>
+    /// <param name="langId">语言id，0为默认语言</param>
+    internal static TDto SetLangValues<TDto, T>(TDto dto, T instance, int langId)
+    {
+        if (langId == 0) return dto;
+        foreach (var prop in typeof(TDto).GetProperties().Where(p => p.PropertyType == typeof(string) && p.CanWrite))
+        {
+            if (GetLangColumnValue(instance, prop.Name, langId) is string { Length: > 0 } value)
+            {
+                prop.SetValue(dto, value);
+            }
+        }
+        return dto;
+    }
 }

@@ -23,6 +23,9 @@ namespace BelraNo.AppStatistics.AppCms.Services
 
         public SiteContentServiceImpl(ISqlSugarClient db) { dq = db; }
 
+        public List<CmsAdContentDto> GetAdvertisingByKey(int languageId, string key) =>
+            new AdvertisingServiceImpl(dq).GetAdvertisingByKey(languageId, key);
+
         public List<Announcement> GetAnnouncement()
         {
             return dq.Queryable<Announcement>().ToList();

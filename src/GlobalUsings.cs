@@ -1,0 +1,2 @@
+global using BelraNo.Dataview;
+global using SqlSugar;
