@@ -13,12 +13,12 @@ using SqlSugar;
 
 var builder = WebApplication.CreateBuilder(args);
 builder.Services.AddHttpContextAccessor();
-builder.Services.AddTransient(_ =>
+builder.Services.AddTransient(services =>
 {
     var db = new SqlSugarClient(new ConnectionConfig
     {
         DbType = DbType.MySql,
-        ConnectionString = builder.Configuration.GetConnectionString("Default")!,
+        ConnectionString = services.GetRequiredService<IConfiguration>().GetConnectionString("Default")!,
         IsAutoCloseConnection = true,
         ConfigureExternalServices = new ConfigureExternalServices { SqlFuncServices = MkSqlFunc.ExternalFuncs }
     });
@@ -30,7 +30,7 @@ builder.Services.AddTransient<ISqlSugarClient>(services => services.GetRequiredS
 var module = new CmsAppModuleStartup();
 module.ConfigureServices(builder.Services);
 builder.Services.AddControllers().AddApplicationPart(typeof(CmsAppModuleStartup).Assembly);
-builder.Services.AddAuthentication(TokenHandler.Scheme).AddScheme<AuthenticationSchemeOptions, TokenHandler>(TokenHandler.Scheme, null);
+builder.Services.AddAuthentication(TokenHandler.Name).AddScheme<AuthenticationSchemeOptions, TokenHandler>(TokenHandler.Name, null);
 builder.Services.AddAuthorization();
 
 var app = builder.Build();
@@ -53,14 +53,14 @@ public partial class Program;
 internal sealed class TokenHandler(IOptionsMonitor<AuthenticationSchemeOptions> options, ILoggerFactory logger, UrlEncoder encoder, IConfiguration configuration)
     : AuthenticationHandler<AuthenticationSchemeOptions>(options, logger, encoder)
 {
-    public const string Scheme = "Token";
+    public const string Name = "Token";
 
     protected override Task<AuthenticateResult> HandleAuthenticateAsync()
     {
         var token = configuration["Host:Token"];
         if (string.IsNullOrEmpty(token) || Request.Headers.Authorization.ToString() != "Bearer " + token)
             return Task.FromResult(AuthenticateResult.NoResult());
-        var identity = new ClaimsIdentity([new Claim(ClaimTypes.Name, "admin")], Scheme);
-        return Task.FromResult(AuthenticateResult.Success(new AuthenticationTicket(new ClaimsPrincipal(identity), Scheme)));
+        var identity = new ClaimsIdentity([new Claim(ClaimTypes.Name, "admin")], Name);
+        return Task.FromResult(AuthenticateResult.Success(new AuthenticationTicket(new ClaimsPrincipal(identity), Name)));
     }
 }
