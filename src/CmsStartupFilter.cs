@@ -67,7 +67,7 @@ public class CmsStartupFilter : IStartupFilter
                             new CacheControlHeaderValue()
                             {
                                 Public = options.UseStaticResourcePublicCache,
-                                MaxAge = TimeSpan.FromSeconds(options.StaticResourceMaxCacheDuration),
+                                MaxAge = TimeSpan.FromMinutes(options.StaticResourceMaxCacheDuration),
                             };
                         // Vary on Accept-Encoding keeps shared caches from handing a compressed
                         // copy to a client that did not ask for it.
