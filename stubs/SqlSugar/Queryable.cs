@@ -82,7 +82,10 @@ internal sealed class QueryState(SqlSugarClient db, Type first)
             sql += " ORDER BY " + string.Join(", ", Orders.Select(o => context.Translate(o.Expression, o.OnResult) + (o.Desc ? " DESC" : " ASC")));
 
         // A property that hides a base one of the same name sets both.
-        var properties = result.GetProperties().Where(p => p.CanWrite).ToLookup(p => p.Name);
+        var declared = new List<PropertyInfo>();
+        for (var type = result; type is not null; type = type.BaseType)
+            declared.AddRange(type.GetProperties(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly));
+        var properties = declared.Where(p => p.CanWrite).ToLookup(p => p.Name);
         Func<DbDataReader, object> read = ctor is not null
             ? r => ctor.Invoke(ctor.GetParameters().Select((p, i) => EntityInfo.ToClr(r.GetValue(i), p.ParameterType)).ToArray())
             : r =>
