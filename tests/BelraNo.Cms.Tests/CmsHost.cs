@@ -17,12 +17,14 @@ public class CmsHost : WebApplicationFactory<Program>
 {
     public string ResourceRoot { get; } = Directory.CreateTempSubdirectory("cms-test-").FullName;
     private readonly bool _keepDatabase;
+    private readonly string? _routePrefix;
 
     public CmsHost() : this(false) { }
 
-    internal CmsHost(bool keepDatabase)
+    internal CmsHost(bool keepDatabase, string? routePrefix = null)
     {
         _keepDatabase = keepDatabase;
+        _routePrefix = routePrefix;
         foreach (var file in Directory.EnumerateFiles(Path.Combine(AppContext.BaseDirectory, "cms"), "*", SearchOption.AllDirectories))
         {
             var target = Path.Combine(ResourceRoot, Path.GetRelativePath(AppContext.BaseDirectory, file));
@@ -42,7 +44,8 @@ public class CmsHost : WebApplicationFactory<Program>
             config.AddInMemoryCollection(new Dictionary<string, string?>
             {
                 ["ConnectionStrings:Default"] = connection.ConnectionString,
-                ["ResourceRoot"] = ResourceRoot
+                ["ResourceRoot"] = ResourceRoot,
+                ["CmsSettings:RoutePrefix"] = _routePrefix ?? config.Build()["CmsSettings:RoutePrefix"]
             });
         });
     }
@@ -67,6 +70,13 @@ public class CmsHost : WebApplicationFactory<Program>
     {
         row.Id = Db.Insertable(row).ExecuteReturnBigIdentity();
         return row;
+    }
+
+    /// <summary>Makes this host the app of MkApp again, after another host started.</summary>
+    public void Activate()
+    {
+        MkApp.RootServices = Services;
+        MkApp.Configuration = Service<IConfiguration>();
     }
 
     public string Token => Service<IConfiguration>()["Host:Token"]!;

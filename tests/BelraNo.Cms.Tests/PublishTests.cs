@@ -72,7 +72,7 @@ public class PublishTests(CmsHost host)
         Assert.Equal(["Accept-Encoding"], cover.Headers.Vary);
         Assert.Equal(HttpStatusCode.OK, (await client.GetAsync(row.CoverUrl![..^"index.html".Length])).StatusCode);
 
-        // Page 1 to 3 by the next links and back by a number link; each lists its five (or two) articles.
+        // Page 1 to 3 by the next links, back by the previous and a number link; each lists its five (or two) articles.
         var pages = new List<string>();
         for (var url = row.ListUrl; url != null;)
         {
@@ -86,6 +86,8 @@ public class PublishTests(CmsHost host)
         Assert.Contains("文章 11", pages[2]);
         var first = System.Text.RegularExpressions.Regex.Match(pages[2], "class=\"num\" href=\"([^\"]+)\">1<").Groups[1].Value;
         Assert.Equal(pages[0], WebUtility.HtmlDecode(await client.GetStringAsync(first)));
+        var previous = System.Text.RegularExpressions.Regex.Match(pages[2], "class=\"prev\" href=\"([^\"]+)\"").Groups[1].Value;
+        Assert.Equal(pages[1], WebUtility.HtmlDecode(await client.GetStringAsync(previous)));
         var article = Row(articles[0].Id);
         Assert.Contains($"href=\"{article.Url}\"", pages[0]);
         Assert.Equal(HttpStatusCode.OK, (await client.GetAsync(article.Url)).StatusCode);
@@ -102,6 +104,21 @@ public class PublishTests(CmsHost host)
     }
 
     private static string PublishHelperHash(int pageNo) => BelraNo.DataEncryption.Extensions.MD5EncryptionExtensions.ToMD5Encrypt($"part{pageNo}");
+
+    [Fact]
+    public async Task StoredUrlsHaveOneLeadingSlashWithTheRootPrefix()
+    {
+        using (var rooted = new CmsHost(keepDatabase: true, routePrefix: "/"))
+        {
+            var (part, articles) = rooted.PartWithArticles(1);
+            await rooted.Service<IPublishService>().PublishContent(part.Id, null, rooted.Options);
+            await rooted.Service<IPublishService>().PublishPart(part.Id, null, rooted.Options);
+            var row = rooted.Db.Queryable<Part>().Where(p => p.Id == part.Id).First();
+            var article = rooted.Db.Queryable<Article>().Where(a => a.Id == articles[0].Id).First();
+            Assert.All(new[] { row.CoverUrl, row.ListUrl, article.Url }, url => Assert.Matches("^/[0-9a-f]{32}/", url));
+        }
+        host.Activate();
+    }
 
     [Fact]
     public async Task AFailingListPageIsRecordedAndTheOtherPagesAreWritten()

@@ -16,9 +16,7 @@ public class StartTests(CmsHost host)
             Assert.Equal([1L, 2L, 3L], types.Select(t => t.Id));
             Assert.Equal("BelraNo.Cms.ContentMan.Publish.ArticleContentPublishService", types[1].ContentPublishService);
         }
-        // The second start made itself the app of MkApp: hand it back.
-        BelraNo.MkApp.RootServices = host.Services;
-        BelraNo.MkApp.Configuration = host.Service<Microsoft.Extensions.Configuration.IConfiguration>();
+        host.Activate();
 
         var tables = typeof(CmsAppModuleStartup).Assembly.GetTypes()
             .Where(t => t.GetCustomAttributes(typeof(SugarTable), false).Length > 0)
