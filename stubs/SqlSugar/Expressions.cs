@@ -121,8 +121,6 @@ public class ExpressionContext
             ExpressionType.GreaterThanOrEqual => ">=",
             ExpressionType.LessThan => "<",
             ExpressionType.LessThanOrEqual => "<=",
-            ExpressionType.Add => "+",
-            ExpressionType.Subtract => "-",
             _ => throw new NotSupportedException($"Cannot translate {b}")
         };
         return $"({Sql(b.Left)} {op} {Sql(b.Right)})";

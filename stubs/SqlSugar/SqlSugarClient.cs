@@ -25,7 +25,6 @@ public class RefAsync<T>
     public T Value { get; set; } = default!;
     public static implicit operator RefAsync<T>(T value) => new() { Value = value };
     public static implicit operator T(RefAsync<T> value) => value.Value;
-    public override string? ToString() => Value?.ToString();
 }
 
 public interface ISqlSugarClient
@@ -76,8 +75,6 @@ public class QueryFilterProvider
 /// <summary>A repository over one entity; its calls run on <see cref="Context"/>.</summary>
 public class SimpleClient<T> where T : class, new()
 {
-    public SimpleClient() { }
-    public SimpleClient(ISqlSugarClient context) => Context = context;
     public ISqlSugarClient Context { get; set; } = null!;
 }
 
