@@ -97,14 +97,14 @@ public class ContentPreviewController : ControllerBase
             // 渲染首页
             html = await PublishService.RenderPartCover(
                 data, langId.Value,
-                sets, sets.PreviewStaticPrefix + "/" + sets.SkinName + "/");
+                sets, (sets.RoutePrefix + sets.PreviewStaticPrefix + "/" + sets.SkinName + "/").ToWebAccessPath());
         }
         else
         {
             // 渲染列表
             html = await PublishService.RenderPartList(
                 data, langId.Value, pageNo.Value,
-                sets, sets.PreviewStaticPrefix + "/" + sets.SkinName + "/"
+                sets, (sets.RoutePrefix + sets.PreviewStaticPrefix + "/" + sets.SkinName + "/").ToWebAccessPath()
             );
         }
 
@@ -161,7 +161,7 @@ public class ContentPreviewController : ControllerBase
         // 生成内容
         var html = await PublishService.RenderContent(
             data, langId.Value, contentId,
-            sets, sets.PreviewStaticPrefix + "/" + sets.SkinName + "/");
+            sets, (sets.RoutePrefix + sets.PreviewStaticPrefix + "/" + sets.SkinName + "/").ToWebAccessPath());
 
         return Results.Content(html, "text/html", Encoding.UTF8);
     }

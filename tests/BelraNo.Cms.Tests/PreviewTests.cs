@@ -1,4 +1,5 @@
 using System.Net;
+using System.Text.RegularExpressions;
 using BelraNo.Cms.Data.Entity;
 
 namespace BelraNo.Cms.Tests;
@@ -15,6 +16,13 @@ public class PreviewTests(CmsHost host)
         return WebUtility.HtmlDecode(await response.Content.ReadAsStringAsync());
     }
 
+    /// <summary>Fetches the stylesheet that a previewed page links.</summary>
+    private async Task AssertStylesheetIsServed(string page)
+    {
+        var href = Regex.Match(page, "href=\"([^\"]*style\\.css)\"").Groups[1].Value;
+        Assert.Contains(".pager", await Get(href));
+    }
+
     [Fact]
     public async Task PartPreviewRendersCoverListAndTheGivenTemplate()
     {
@@ -24,7 +32,7 @@ public class PreviewTests(CmsHost host)
         var cover = await Get($"content/preview/part/{part.Id}");
         Assert.Contains($"<h1>{part.Title}</h1>", cover);
         Assert.Contains("<p>cover text</p>", cover);
-        Assert.Contains("/preview/default/style.css", cover);
+        await AssertStylesheetIsServed(cover);
 
         var list = await Get($"content/preview/part/{part.Id}?pageNo=2");
         Assert.Contains("文章 06", list);
@@ -57,6 +65,7 @@ public class PreviewTests(CmsHost host)
         Assert.Contains("<h1>文章 02</h1>", page);
         Assert.Contains("<p>body 2</p>", page);
         Assert.Contains("2026-01-02", page);
+        await AssertStylesheetIsServed(page);
 
         host.WriteTemplate("other/content.cshtml", "@model BelraNo.Cms.ViewTemplate.Models.ArticlePageModel\nother:@Model.Title");
         Assert.Equal("other:文章 01", await Get($"content/preview/content/{part.Id}/{articles[0].Id}/0?templatePath=other/content"));

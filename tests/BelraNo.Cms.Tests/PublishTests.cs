@@ -156,12 +156,4 @@ public class PublishTests(CmsHost host)
 
         await Assert.ThrowsAsync<AppFriendlyException>(() => Publisher.PublishDynamicContent(part.Id, articles[0].Id, host.Options));
     }
-
-    [Fact]
-    public async Task TemplateAssetsAreServedUnderThePreviewPrefix()
-    {
-        var response = await host.CreateClient().GetAsync($"{host.Options.RoutePrefix}{host.Options.PreviewStaticPrefix}/{host.Options.SkinName}/style.css");
-        Assert.Equal(HttpStatusCode.OK, response.StatusCode);
-        Assert.Contains(".pager", await response.Content.ReadAsStringAsync());
-    }
 }
