@@ -28,9 +28,9 @@ public class CmsStartupFilter : IStartupFilter
             if (!Directory.Exists(previewPhisicalPath)) Directory.CreateDirectory(previewPhisicalPath);
             var fileProvider = new PhysicalFileProvider(previewPhisicalPath);
 
-            // A prefix of "/" maps to the empty path so the branch matches every request; any
-            // other prefix only matches requests under it.
-            app.Map(options.RoutePrefix == "/" ? "" : options.RoutePrefix, subapp =>
+            // A prefix of "/" serves the site in the main pipeline, where a request for no file goes
+            // on to the application; any other prefix gets a branch that only matches requests under it.
+            Action<IApplicationBuilder> site = subapp =>
             {
                 // The prefix is moved into PathBase so the file middlewares below see paths
                 // relative to the publish folder.
@@ -75,7 +75,8 @@ public class CmsStartupFilter : IStartupFilter
                             new[] { "Accept-Encoding" };
                     },
                 });
-            });
+            };
+            if (options.RoutePrefix == "/") site(app); else app.Map(options.RoutePrefix, site);
 
             // Runs after the mapping so the CMS branch sits in front of every middleware the
             // application adds.

@@ -1,4 +1,5 @@
 using System.Net;
+using System.Text.RegularExpressions;
 using BelraNo.Cms.ContentMan.Publish.Supports;
 using BelraNo.Cms.Data.Entity;
 using BelraNo.Cms.Publish;
@@ -106,7 +107,7 @@ public class PublishTests(CmsHost host)
     private static string PublishHelperHash(int pageNo) => BelraNo.DataEncryption.Extensions.MD5EncryptionExtensions.ToMD5Encrypt($"part{pageNo}");
 
     [Fact]
-    public async Task StoredUrlsHaveOneLeadingSlashWithTheRootPrefix()
+    public async Task WithTheRootPrefixStoredUrlsHaveOneLeadingSlashAndTheApplicationAnswers()
     {
         using (var rooted = new CmsHost(keepDatabase: true, routePrefix: "/"))
         {
@@ -116,6 +117,11 @@ public class PublishTests(CmsHost host)
             var row = rooted.Db.Queryable<Part>().Where(p => p.Id == part.Id).First();
             var article = rooted.Db.Queryable<Article>().Where(a => a.Id == articles[0].Id).First();
             Assert.All(new[] { row.CoverUrl, row.ListUrl, article.Url }, url => Assert.Matches("^/[0-9a-f]{32}/", url));
+
+            var client = rooted.CreateClient();
+            Assert.Contains(part.Title, WebUtility.HtmlDecode(await client.GetStringAsync(row.CoverUrl)));
+            var cover = await client.GetStringAsync($"content/preview/part/{part.Id}");
+            Assert.Contains(".pager", await client.GetStringAsync(Regex.Match(cover, "href=\"(/preview/[^\"]*style\\.css)\"").Groups[1].Value));
         }
         host.Activate();
     }
