@@ -92,7 +92,7 @@ namespace BelraNo.Cms.Controllers
             var fileName = Path.GetFileName(wholaPath);
             Response.Headers.Append("Content-Disposition", "attachment; filename=" + WebUtility.UrlEncode(fileName));
             var memoryStream = new MemoryStream();
-            using (var fileStream = new FileStream(wholaPath, FileMode.Open))
+            using (var fileStream = new FileStream(wholaPath, FileMode.Open, FileAccess.Read))
             {
                 fileStream.CopyTo(memoryStream);
             }

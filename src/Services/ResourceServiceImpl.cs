@@ -99,7 +99,6 @@ namespace BelraNo.Cms.Services
         /// <param name="files"></param>
         public void UploadResourceList(string directory, IEnumerable<IFormFile> files)
         {
-            var basePath = ResolvePath("");
             if (directory.StartsWith("/"))
             {
                 directory = directory.Substring(1);
@@ -110,7 +109,7 @@ namespace BelraNo.Cms.Services
                 var entity = fileEntity;
                 var path = file.Name.Split("/");
                 var fileName = path[path.Length - 1];
-                path = path[0..^1].Where(item => !string.IsNullOrWhiteSpace(item)).ToArray();
+                path = path[0..^1].Where(item => !string.IsNullOrWhiteSpace(item) && item != "..").ToArray();
                 foreach (var item in path)
                 {
 
@@ -131,7 +130,7 @@ namespace BelraNo.Cms.Services
                 }
                 entity.Add(fileName, file);
             }
-            SaveFileEntity(fileEntity, Path.Combine(basePath, directory));
+            SaveFileEntity(fileEntity, ResolvePath(directory));
         }
 
         internal static void SaveFileEntity(Dictionary<string, object> dictionary, string directoryPath)

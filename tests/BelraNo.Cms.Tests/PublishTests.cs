@@ -1,8 +1,10 @@
 using System.Net;
 using System.Text.RegularExpressions;
+using BelraNo.Cms.ContentMan.Publish;
 using BelraNo.Cms.ContentMan.Publish.Supports;
 using BelraNo.Cms.Data.Entity;
 using BelraNo.Cms.Publish;
+using BelraNo.Cms.Publish.Bo;
 using BelraNo.FriendlyException;
 
 namespace BelraNo.Cms.Tests;
@@ -32,7 +34,9 @@ public class PublishTests(CmsHost host)
     public async Task PublishContentWritesChangedArticlesOrAllOrOne()
     {
         var (part, articles) = host.PartWithArticles(3);
+        var draft = host.Insert(new Article { CmsPartId = part.Id, Title = "草稿", IsDraft = 1 });
         await Publisher.PublishContent(part.Id, null, host.Options);
+        Assert.Equal((1, null), (Row(draft.Id).IsDraft, Row(draft.Id).Url));
         var rows = articles.Select(a => Row(a.Id)).ToList();
         Assert.All(rows, row =>
         {
@@ -54,6 +58,13 @@ public class PublishTests(CmsHost host)
         rows.ForEach(row => File.Delete(host.PublishedFile(row.Url!)));
         await Publisher.PublishContent(part.Id, rows[2].Id, host.Options);
         Assert.Equal([false, false, true], rows.Select(row => File.Exists(host.PublishedFile(row.Url!))));
+
+        // Another part neither publishes nor renders this part's article.
+        var (other, _) = host.PartWithArticles(0);
+        await Publisher.PublishContent(other.Id, rows[2].Id, host.Options);
+        Assert.Equal(rows[2].Url, Row(rows[2].Id).Url);
+        var otherBo = new PublishPartBo { Id = other.Id, ContentTemplate = "content", ContentPublishService = typeof(ArticleContentPublishService).FullName };
+        await Assert.ThrowsAsync<AppFriendlyException>(() => Publisher.RenderContent(otherBo, 0, rows[2].Id, host.Options).AsTask());
     }
 
     [Fact]

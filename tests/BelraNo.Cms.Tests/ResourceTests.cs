@@ -73,6 +73,15 @@ public class ResourceTests
         (await _client.PostAsync("update-resource-list", form)).EnsureSuccessStatusCode();
         Assert.Equal(Image, File.ReadAllBytes(Full("up/img/deep/pic.png")));
         Assert.Equal("text", File.ReadAllText(Full("up/note.txt")));
+
+        // ".." segments are dropped here too, so the files stay in the directory given.
+        using var dotDot = new MultipartFormDataContent
+        {
+            { new StringContent($"../{_dir}/up"), "directory" },
+            { new StringContent("kept"), "../../kept.txt", "kept.txt" }
+        };
+        (await _client.PostAsync("update-resource-list", dotDot)).EnsureSuccessStatusCode();
+        Assert.Equal("kept", File.ReadAllText(Full("up/kept.txt")));
     }
 
     [Fact]

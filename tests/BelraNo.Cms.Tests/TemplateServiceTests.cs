@@ -1,5 +1,6 @@
 using System.Net;
 using BelraNo.Cms.Data.Entity;
+using BelraNo.Cms.Enums;
 using BelraNo.Cms.Services;
 using BelraNo.Dataview;
 
@@ -61,7 +62,7 @@ public class TemplateServiceTests
             var ad = host.Insert(new AdDefine { Key = _adKey, Desc = "首页横幅" });
             host.Insert(new AdDefine { Key = "other" + id, Desc = "其他" });
             foreach (var (title, title1, sort) in new[] { ("广告二", "", 2L), ("广告一", "Ad 1", 1L), ("广告三", null, 3L) })
-                host.Insert(new AdContent { AdDefineId = ad.Id, Title = title, Title1 = title1, Path = $"/ad{sort}.png", SortNo = sort });
+                host.Insert(new AdContent { AdDefineId = ad.Id, Title = title, Title1 = title1, Path = $"/ad{sort}.png", SortNo = sort, Type = sort == 3 ? AdTypeEnum.VIDEO : AdTypeEnum.IMAGE });
             host.Insert(new AdContent { AdDefineId = ad.Id + 1, Title = "别处的广告", Path = "/x.png" });
 
             host.Insert(new Announcement { Title = "有效公告", Content = "内容" });
@@ -155,7 +156,8 @@ public class TemplateServiceTests
     public void AdvertsByKeyAreTheSameFromBothServices()
     {
         var ads = _host.Service<IAdvertisingService>().GetAdvertisingByKey(1, _adKey);
-        Assert.Equal([("Ad 1", "/ad1.png"), ("广告二", "/ad2.png"), ("广告三", "/ad3.png")], ads.Select(a => (a.Title, a.Path)));
+        Assert.Equal([("Ad 1", "/ad1.png", AdTypeEnum.IMAGE), ("广告二", "/ad2.png", AdTypeEnum.IMAGE), ("广告三", "/ad3.png", AdTypeEnum.VIDEO)],
+            ads.Select(a => (a.Title, a.Path, a.Type)));
         Assert.Equal(ads.Select(a => a.Title), _host.Service<ISiteContentService>().GetAdvertisingByKey(1, _adKey).Select(a => a.Title));
         Assert.Empty(_host.Service<ISiteContentService>().GetAdvertisingByKey(0, "no-such-key"));
     }

@@ -103,6 +103,10 @@ public class ArticleContentPublishService : IContentPublishService
                 .Select<ArticleContentBo>()
                 .OrderBy(a => a.Id, OrderByType.Desc)
                 .FirstAsync();
+            if (content == null)
+            {
+                throw Oops.Bah("当前栏目下未找到该文章！");
+            }
 
             // 当模板文件存在
             var viewPath = data.ContentTemplate;
@@ -218,10 +222,10 @@ public class ArticleContentPublishService : IContentPublishService
     /// <param name="options">配置信息</param>
     public async Task PublishContent(PublishPartBo data, int languageId, long contentId, CmsSettingsOptions options)
     {
-        // The article is looked up by id only, not by part. If no article matches, nothing
+        // The article is looked up by id within this part. If no article matches, nothing
         // happens.
         var articleBo = await DbClient.Queryable<Article>()
-            .Where(a => a.Id == contentId)
+            .Where(a => a.Id == contentId && a.CmsPartId == data.Id)
             .Select<ArticleContentBo>()
             .FirstAsync();
         if (articleBo != null)
@@ -251,13 +255,14 @@ public class ArticleContentPublishService : IContentPublishService
         // 发布前读一遍数据
         await PublishGate.RunAsync(async () =>
         {
+            // Drafts (IsDraft 1) are left to DynamicPublishContent.
             // Unless isCompulsion is set, only articles that were never published or were edited
             // afterwards are picked. For example, PublishTime 10:00 with UpdatedAt 10:05 is
             // republished. This read holds one gate permit and releases it before the per-article
             // units are started. Starting the units inside this callback would nest gate waits,
             // which would hang when the limit is 1.
             var listPageSql = DbClient.Queryable<Article>()
-                .Where(a => a.CmsPartId == data.Id)
+                .Where(a => a.CmsPartId == data.Id && a.IsDraft == 0)
                 .WhereIF(!isCompulsion,
                     a => SqlFunc.IsNullOrEmpty(a.PublishTime) || a.UpdatedAt > a.PublishTime)
                 .Select<ArticleContentBo>();

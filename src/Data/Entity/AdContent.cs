@@ -34,7 +34,7 @@ public class AdContent : BaseEntity, IDataSortFilter
     /// 类型
     /// </summary>
     [SugarColumn(ColumnName = "type", ColumnDataType = "int", Length = 1, ColumnDescription = "内容类型:1图片,2视频 ",
-        DefaultValue = "1", IsOnlyIgnoreInsert = true)]
+        DefaultValue = "1")]
     public AdTypeEnum Type { get; set; } = AdTypeEnum.IMAGE;
 
     /// <summary>
