@@ -29,19 +29,19 @@ namespace BelraNo.Cms
                         string externalLink = expInfo.Args[3].MemberName.ToString();
                         // The language ID is read as a value and then cast to int, matching the
                         // int parameter of CmsPartUrl.
-                        object lIdV = expInfo.Args[4].MemberValue;
+                        object languageIdValue = expInfo.Args[4].MemberValue;
 
                         // Language 0 uses the base columns. Any other ID swaps the column's
                         // closing quote for a suffix, so `cover_url` with ID 2 becomes
                         // `cover_url_2`.
-                        bool defaultL = (int)lIdV == 0;
-                        string coverUrlleBlank = defaultL ? coverUrl : $"{coverUrl.Substring(0, coverUrl.Length - 1)}_{lIdV}`";
-                        string listUrlleBlank = defaultL ? listUrl : $"{listUrl.Substring(0, listUrl.Length - 1)}_{lIdV}`";
-                        string externalLlinkleBlank = defaultL ? externalLink : $"{externalLink.Substring(0, externalLink.Length - 1)}_{lIdV}`";
+                        bool isDefaultLanguage = (int)languageIdValue == 0;
+                        string coverUrlColumn = isDefaultLanguage ? coverUrl : $"{coverUrl.Substring(0, coverUrl.Length - 1)}_{languageIdValue}`";
+                        string listUrlColumn = isDefaultLanguage ? listUrl : $"{listUrl.Substring(0, listUrl.Length - 1)}_{languageIdValue}`";
+                        string externalLinkColumn = isDefaultLanguage ? externalLink : $"{externalLink.Substring(0, externalLink.Length - 1)}_{languageIdValue}`";
 
                         // Type 1 gives the external link. Type 2 gives the cover URL, falling back
                         // to the list URL when it is null. Every other type gives an empty string.
-                        return $@"case {type} when 1 then {externalLlinkleBlank} when 2 then ifnull({coverUrlleBlank},{listUrlleBlank}) else '' end";
+                        return $@"case {type} when 1 then {externalLinkColumn} when 2 then ifnull({coverUrlColumn},{listUrlColumn}) else '' end";
                     }
                     throw new Exception("未实现");
 

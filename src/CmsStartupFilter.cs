@@ -18,15 +18,15 @@ public class CmsStartupFilter : IStartupFilter
             // The publish root is the resource path of PublishDirName joined with SkinName, so
             // each skin is served from its own folder.
             var options = MkApp.GetOptions<CmsSettingsOptions>();
-            var previewPhisicalPath = MkApp.GetResourcePath(options.PublishDirName);
+            var previewPhysicalPath = MkApp.GetResourcePath(options.PublishDirName);
 
-            previewPhisicalPath = Path.Combine(previewPhisicalPath, options.SkinName);
+            previewPhysicalPath = Path.Combine(previewPhysicalPath, options.SkinName);
 
 
             // PhysicalFileProvider requires an existing directory, so the folder is created on
             // first start even before anything is published.
-            if (!Directory.Exists(previewPhisicalPath)) Directory.CreateDirectory(previewPhisicalPath);
-            var fileProvider = new PhysicalFileProvider(previewPhisicalPath);
+            if (!Directory.Exists(previewPhysicalPath)) Directory.CreateDirectory(previewPhysicalPath);
+            var fileProvider = new PhysicalFileProvider(previewPhysicalPath);
 
             // A prefix of "/" serves the site in the main pipeline, where a request for no file goes
             // on to the application; any other prefix gets a branch that only matches requests under it.

@@ -15,11 +15,11 @@ public class DatabaseMigrationService : AbsDatabaseMigrationService
     public override Task Handle(ISqlSugarClient db)
     {
         //文章类别初始化
-        var s = typeof(PartType).GetCustomAttribute<SugarTable>();
+        var sugarTable = typeof(PartType).GetCustomAttribute<SugarTable>();
         // Without a SugarTable attribute the table name is unknown and seeding is skipped.
-        if (s is not null)
+        if (sugarTable is not null)
         {
-            var isTable = db.DbMaintenance.IsAnyTable(s.TableName);
+            var isTable = db.DbMaintenance.IsAnyTable(sugarTable.TableName);
             if (!isTable)
             {
                 db.CodeFirst.InitTables(typeof(PartType));

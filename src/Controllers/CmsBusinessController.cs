@@ -17,9 +17,9 @@ namespace BelraNo.Cms.Controllers
         /// <summary>
         /// Site content service that every action below delegates to.
         /// </summary>
-        private readonly ISiteContentService dr;
+        private readonly ISiteContentService siteContentService;
 
-        public CmsBusinessController(ISiteContentService siteContentService) => this.dr = siteContentService;
+        public CmsBusinessController(ISiteContentService siteContentService) => this.siteContentService = siteContentService;
 
         /// <summary>
         /// Returns every job category wrapped in a result with code 200.
@@ -27,8 +27,8 @@ namespace BelraNo.Cms.Controllers
         [HttpGet("recruitment/jobtypes")]
         public async Task<RESTfulResult<List<JobTypeDto>>> GetJobTypes() => new RESTfulResult<List<JobTypeDto>>()
         {
-            Code = 200,
-            Data = await this.dr.GetJobTypes(),
+            Code = StatusCodes.Status200OK,
+            Data = await this.siteContentService.GetJobTypes(),
         };
         
         /// <summary>
@@ -37,7 +37,7 @@ namespace BelraNo.Cms.Controllers
         [HttpGet("recruitment/regions")]
         public async Task<RESTfulResult<List<RegionDto>>> GetRecruitmentRegions()
         {
-            var result = await dr.GetRecruitmentRegions();
+            var result = await siteContentService.GetRecruitmentRegions();
 
             return new RESTfulResult<List<RegionDto>>()
             { 
@@ -54,13 +54,13 @@ namespace BelraNo.Cms.Controllers
             [FromBody]RecruitmentVo data)
         {
             // The service returns the total match count together with the current page of rows.
-            var (count, result) = await dr.GetRecruitmentList(data);
+            var (count, result) = await siteContentService.GetRecruitmentList(data);
 
             // TotalRecCount carries the full count, not the page length, so clients can compute
             // the page count.
             return new RESTfulResult<List<RecruitmentDto>>()
             {
-                Code = 200,
+                Code = StatusCodes.Status200OK,
                 TotalRecCount =  count,
                 Data =result,
             };

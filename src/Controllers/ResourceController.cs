@@ -27,7 +27,7 @@ namespace BelraNo.Cms.Controllers
         [Route("resource-list")]
         public IList<Data.Bos.ResourceInfoBo> GetResourceList(QueryResourceListVo queryResourceListVo)
         {
-            return this.ResourceService.GetReousrceList(queryResourceListVo);
+            return this.ResourceService.GetResourceList(queryResourceListVo);
         }
 
         [HttpPost]
@@ -86,13 +86,13 @@ namespace BelraNo.Cms.Controllers
             filePath = WebUtility.UrlDecode(filePath);
             if (string.IsNullOrWhiteSpace(filePath))
                 throw new Exception("请传入路径");
-            var wholaPath = ResourceService.ResolvePath(filePath);
-            if (!System.IO.File.Exists(wholaPath))
+            var wholePath = ResourceService.ResolvePath(filePath);
+            if (!System.IO.File.Exists(wholePath))
                 return this.NotFound();
-            var fileName = Path.GetFileName(wholaPath);
+            var fileName = Path.GetFileName(wholePath);
             Response.Headers.Append("Content-Disposition", "attachment; filename=" + WebUtility.UrlEncode(fileName));
             var memoryStream = new MemoryStream();
-            using (var fileStream = new FileStream(wholaPath, FileMode.Open, FileAccess.Read))
+            using (var fileStream = new FileStream(wholePath, FileMode.Open, FileAccess.Read))
             {
                 fileStream.CopyTo(memoryStream);
             }

@@ -25,8 +25,8 @@ public class PublishServiceImpl : IPublishService
     /// constructor. Returns null when no assembly has the type, or when the first match does not
     /// implement IContentPublishService.
     /// </summary>
-    static IContentPublishService? GetContentPublishServiceType(string? fullTypeDesc)
-        => (from type in MkApp.Assemblies.Select(assembly => assembly.GetType(fullTypeDesc)).OfType<Type>()
+    static IContentPublishService? CreateContentPublishService(string? fullTypeName)
+        => (from type in MkApp.Assemblies.Select(assembly => assembly.GetType(fullTypeName)).OfType<Type>()
             select Activator.CreateInstance(type) as IContentPublishService).FirstOrDefault();
 
     #region 发布栏目封面页
@@ -53,7 +53,7 @@ public class PublishServiceImpl : IPublishService
                 LangId = languageId,
                 IsHome = data.IsHome
             };
-            return await ViewTemplateHelper.Redner(template, model, options);
+            return await ViewTemplateHelper.Render(template, model, options);
         }
         return null;
     }
@@ -157,7 +157,7 @@ public class PublishServiceImpl : IPublishService
                 IsHome = data.IsHome,
                 Pager = pager
             };
-            return await ViewTemplateHelper.Redner(template, model, options);
+            return await ViewTemplateHelper.Render(template, model, options);
         }
         return null;
     }
@@ -175,7 +175,7 @@ public class PublishServiceImpl : IPublishService
             throw new Exception($"发布栏目【id:{data.Id}】列表的时候未找到模版配置");
         }
 
-        IContentPublishService? contentPublishService = GetContentPublishServiceType(data.ContentPublishService);
+        IContentPublishService? contentPublishService = CreateContentPublishService(data.ContentPublishService);
         if (contentPublishService is null)
         {
             throw new Exception($"发布栏目【id:{data.Id}】列表的时候，创建内容发布服务失败！");
@@ -304,7 +304,7 @@ public class PublishServiceImpl : IPublishService
     public async ValueTask<string?> RenderContent(PublishPartBo data, int languageId, long contentId, CmsSettingsOptions options, string? basePath = null)
     {
         IContentPublishService? contentPublishService = string.IsNullOrEmpty(data.ContentPublishService) ? null
-            : GetContentPublishServiceType(data.ContentPublishService);
+            : CreateContentPublishService(data.ContentPublishService);
 
         if (contentPublishService is null)
         {
@@ -317,7 +317,7 @@ public class PublishServiceImpl : IPublishService
     public async Task PublishContent(PublishPartBo data, int languageId, CmsSettingsOptions options, long? contentId, bool isCompulsion = false)
     {
         IContentPublishService? contentPublishService = string.IsNullOrEmpty(data.ContentPublishService) ? null
-            : GetContentPublishServiceType(data.ContentPublishService);
+            : CreateContentPublishService(data.ContentPublishService);
 
         if (contentPublishService is null)
         {
@@ -402,7 +402,7 @@ public class PublishServiceImpl : IPublishService
         await Task.WhenAll(partList.Select(async partBo =>
         {
             IContentPublishService? contentPublishService = string.IsNullOrEmpty(partBo.ContentPublishService) ? null
-                : GetContentPublishServiceType(partBo.ContentPublishService);
+                : CreateContentPublishService(partBo.ContentPublishService);
 
             if (contentPublishService is null)
             {

@@ -7,7 +7,7 @@ namespace BelraNo.Cms.Services
     public interface IResourceService
     {
         string ResolvePath(string path = "");
-        IList<ResourceInfoBo> GetReousrceList(QueryResourceListVo queryResourceListVo);
+        IList<ResourceInfoBo> GetResourceList(QueryResourceListVo queryResourceListVo);
         void DeleteResourceList(List<string> paths);
         void UploadResourceList(string directory, IEnumerable<IFormFile> files);
         string[] GetExistPathList(string[] pathList);

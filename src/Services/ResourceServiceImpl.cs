@@ -14,11 +14,11 @@ namespace BelraNo.Cms.Services
 
         public string ResolvePath(string path = "")
         {
-            var computPaths = RootPath.Split("/").Concat(path.Split("/").Where(segment => segment != ".."));
+            var pathSegments = RootPath.Split("/").Concat(path.Split("/").Where(segment => segment != ".."));
             var completePath = MkApp.GetResourceRoot();
-            foreach (var compluePath in computPaths)
+            foreach (var pathSegment in pathSegments)
             {
-                completePath = Path.Combine(completePath, compluePath);
+                completePath = Path.Combine(completePath, pathSegment);
             }
             return completePath;
         }
@@ -28,7 +28,7 @@ namespace BelraNo.Cms.Services
         /// </summary>
         /// <param name="queryResourceListVo"></param>
         /// <returns></returns>
-        public IList<ResourceInfoBo> GetReousrceList(QueryResourceListVo queryResourceListVo)
+        public IList<ResourceInfoBo> GetResourceList(QueryResourceListVo queryResourceListVo)
         {
             var basePath = ResolvePath("");
             var directoryInfo = new DirectoryInfo(this.ResolvePath(queryResourceListVo.DirectoryPath));
@@ -37,7 +37,7 @@ namespace BelraNo.Cms.Services
                 throw new DirectoryNotFoundException("当前路径不存在");
             }
             //获得文件夹详情
-            var dirctoryList = directoryInfo.GetDirectories().OrderBy(subDirectoryInfo => subDirectoryInfo.Name).Select(subDirectoryInfo => new ResourceInfoBo()
+            var directoryList = directoryInfo.GetDirectories().OrderBy(subDirectoryInfo => subDirectoryInfo.Name).Select(subDirectoryInfo => new ResourceInfoBo()
             {
                 Name = subDirectoryInfo.Name,
                 Path = subDirectoryInfo.FullName.Replace(basePath, "").ReplaceAll("\\\\", "/"),
@@ -59,7 +59,7 @@ namespace BelraNo.Cms.Services
                 fileList = fileList.Where(file => queryResourceListVo.Extensions.Contains(file.Extension));
             }
 
-            return dirctoryList.Concat(fileList).ToList();
+            return directoryList.Concat(fileList).ToList();
         }
 
         /// <summary>

@@ -19,7 +19,7 @@ public static class ViewTemplateHelper
     /// <param name="viewPath">相对于皮肤目录的模板路径，无扩展名时补上 .cshtml</param>
     /// <param name="model">模板模型</param>
     /// <param name="options">配置信息</param>
-    public static Task<string> Redner<T>(string viewPath, T model, CmsSettingsOptions options)
+    public static Task<string> Render<T>(string viewPath, T model, CmsSettingsOptions options)
     {
         var root = Path.Combine(MkApp.GetResourcePath(options.TemplateDir), options.SkinName);
         var engine = Engines.GetOrAdd(root, path => new RazorLightEngineBuilder()

@@ -74,7 +74,7 @@ public class ArticleContentPublishService : IContentPublishService
                 LangId = languageId
             };
             // 渲染视图并返回结果
-            return await ViewTemplateHelper.Redner(viewPath, renderParam, options);
+            return await ViewTemplateHelper.Render(viewPath, renderParam, options);
         }
 
         // A null result means the part has no content template. PublishContent treats a null or
@@ -131,7 +131,7 @@ public class ArticleContentPublishService : IContentPublishService
             };
             // 渲染视图并返回结果
 
-            return await ViewTemplateHelper.Redner(viewPath, renderParam, options);
+            return await ViewTemplateHelper.Render(viewPath, renderParam, options);
         }
 
         return null;

@@ -19,16 +19,16 @@ namespace BelraNo.AppStatistics.AppCms.Services
     {
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        private ISqlSugarClient dq;
+        private ISqlSugarClient db;
 
-        public SiteContentServiceImpl(ISqlSugarClient db) { dq = db; }
+        public SiteContentServiceImpl(ISqlSugarClient db) { this.db = db; }
 
         public List<CmsAdContentDto> GetAdvertisingByKey(int languageId, string key) =>
-            new AdvertisingServiceImpl(dq).GetAdvertisingByKey(languageId, key);
+            new AdvertisingServiceImpl(db).GetAdvertisingByKey(languageId, key);
 
         public List<Announcement> GetAnnouncement()
         {
-            return dq.Queryable<Announcement>().ToList();
+            return db.Queryable<Announcement>().ToList();
         }
         /// <summary>
         /// Only job types that at least one posting uses are returned, because of the inner join.
@@ -36,7 +36,7 @@ namespace BelraNo.AppStatistics.AppCms.Services
         /// </summary>
         public async Task<List<JobTypeDto>> GetJobTypes()
         {
-            var result = await dq.Queryable<Recruitment>().InnerJoin<JobType>((r, jt) => r.JobTypeId == jt.Id)
+            var result = await db.Queryable<Recruitment>().InnerJoin<JobType>((r, jt) => r.JobTypeId == jt.Id)
                         .Distinct()
                         .Select((r, jt) => new JobTypeDto { Id = jt.Id, Desc = jt.Desc })
                         .ToListAsync();
@@ -46,7 +46,7 @@ namespace BelraNo.AppStatistics.AppCms.Services
         public async Task<List<RegionDto>> GetRecruitmentRegions()
         {
             // Same pattern as job types: only regions that have postings appear, once each.
-            var rgns = await dq.Queryable<Recruitment>().InnerJoin<RegionEntity>((r, reg) => r.RegionId == reg.Id).Distinct()
+            var regions = await db.Queryable<Recruitment>().InnerJoin<RegionEntity>((r, reg) => r.RegionId == reg.Id).Distinct()
                 .Select((r, reg) => new
                 {
                     reg.Id,
@@ -54,7 +54,7 @@ namespace BelraNo.AppStatistics.AppCms.Services
                     reg.CityDesc,
                     reg.Desc
                 }).ToListAsync();
-            return rgns.Select(x => new RegionDto
+            return regions.Select(x => new RegionDto
             {
                 Id = x.Id,
                 Desc = string.Join("/", new string[] { x.ProvinceDesc, x.CityDesc, x.Desc }.Distinct().ToArray())
@@ -71,7 +71,7 @@ namespace BelraNo.AppStatistics.AppCms.Services
             RefAsync<int> total = 0;
             // Left joins keep postings whose type or region row is missing; their descriptions
             // come back null.
-            var results = await dq.Queryable<Recruitment>()
+            var results = await db.Queryable<Recruitment>()
                 .LeftJoin<JobType>((r, jt) => r.JobTypeId == jt.Id)
                 .LeftJoin<RegionEntity>((r, jt, reg) => r.RegionId == reg.Id)
                 .WhereIF(data.JobTypeId > 0, r => r.JobTypeId == data.JobTypeId)
