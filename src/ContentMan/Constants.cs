@@ -1,5 +1,3 @@
-using BelraNo.Cms.ContentMan;
-
 namespace BelraNo.Cms.ContentMan;
 
 /// <summary>

@@ -36,7 +36,6 @@ public class PublishServiceImpl : IPublishService
         // before calling, so a null result there only comes from rendering.
         if (data.CoverTemplate is not null)
         {
-            var template = data.CoverTemplate!;
             // Each localized field uses the language column value when it is present and falls
             // back to the section's own field otherwise. Title is taken from the localized Title
             // column.
@@ -53,7 +52,7 @@ public class PublishServiceImpl : IPublishService
                 LangId = languageId,
                 IsHome = data.IsHome
             };
-            return await ViewTemplateHelper.Render(template, model, options);
+            return await ViewTemplateHelper.Render(data.CoverTemplate, model, options);
         }
         return null;
     }
@@ -140,7 +139,6 @@ public class PublishServiceImpl : IPublishService
                 })]
             };
 
-            var template = data.ListTemplate!;
             ListPageModel model = new()
             {
                 BasePath = basePath ?? "",
@@ -157,7 +155,7 @@ public class PublishServiceImpl : IPublishService
                 IsHome = data.IsHome,
                 Pager = pager
             };
-            return await ViewTemplateHelper.Render(template, model, options);
+            return await ViewTemplateHelper.Render(data.ListTemplate, model, options);
         }
         return null;
     }

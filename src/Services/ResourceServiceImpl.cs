@@ -89,7 +89,7 @@ namespace BelraNo.Cms.Services
         public string[] GetExistPathList(string[] pathList)
         {
             var basePath = ResolvePath("");
-            return pathList.Select(ResolvePath).Where(File.Exists).Select(path => path.Replace(basePath, "").ReplaceAll("\\\\", "/")).Select(path => { return path.Substring(1); }).ToArray();
+            return pathList.Select(ResolvePath).Where(File.Exists).Select(path => path.Replace(basePath, "").ReplaceAll("\\\\", "/")).Select(path => path.Substring(1)).ToArray();
         }
 
         /// <summary>

@@ -1,5 +1,4 @@
 using BelraNo.Cms.Data.Entity;
-using BelraNo.Cms.Publish.Bo;
 
 namespace BelraNo.Cms.Publish.Bo;
 

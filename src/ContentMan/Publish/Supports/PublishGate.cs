@@ -1,7 +1,6 @@
 using System;
 using System.Threading;
 using System.Threading.Tasks;
-using BelraNo.Cms.ContentMan.Publish.Supports;
 
 namespace BelraNo.Cms.ContentMan.Publish.Supports;
 

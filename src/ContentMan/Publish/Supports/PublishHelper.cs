@@ -31,7 +31,7 @@ public class PublishHelper
     {
         // The part id is replaced by the MD5 of "part{id}", so raw ids do not appear in URLs.
         var accessPath = route
-            .ReplaceAll(Constants.PartIdArgName, ((string)$"part{partId}").ToMD5Encrypt(false, false));
+            .ReplaceAll(Constants.PartIdArgName, $"part{partId}".ToMD5Encrypt(false, false));
 
         // Paths always start with "/".
         if (!accessPath.StartsWith("/"))
@@ -46,8 +46,8 @@ public class PublishHelper
         {
             accessPath = accessPath.EndsWith(".html")
                 ? accessPath.Replace(".html",
-                    ((string)$"part{pageNo}").ToMD5Encrypt(false, false) + "/index.html")
-                : Path.Combine(accessPath, ((string)$"part{pageNo}").ToMD5Encrypt(false, false) + "/index.html");
+                    $"part{pageNo}".ToMD5Encrypt(false, false) + "/index.html")
+                : Path.Combine(accessPath, $"part{pageNo}".ToMD5Encrypt(false, false) + "/index.html");
         }
 
         return accessPath;
@@ -68,8 +68,8 @@ public class PublishHelper
         // Both the part and content placeholders are replaced with hashes, using the "part" and
         // "content" prefixes.
         var accessPath = route
-            .ReplaceAll(Constants.PartIdArgName, ((string)$"part{partId}").ToMD5Encrypt(false, false))
-            .ReplaceAll(Constants.ContentIdArgName, ((string)$"content{contentId}").ToMD5Encrypt(false, false));
+            .ReplaceAll(Constants.PartIdArgName, $"part{partId}".ToMD5Encrypt(false, false))
+            .ReplaceAll(Constants.ContentIdArgName, $"content{contentId}".ToMD5Encrypt(false, false));
 
         if (!accessPath.StartsWith("/"))
         {

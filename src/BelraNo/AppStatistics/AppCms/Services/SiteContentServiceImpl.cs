@@ -36,12 +36,10 @@ namespace BelraNo.AppStatistics.AppCms.Services
         /// </summary>
         public async Task<List<JobTypeDto>> GetJobTypes()
         {
-            var result = await db.Queryable<Recruitment>().InnerJoin<JobType>((r, jt) => r.JobTypeId == jt.Id)
+            return await db.Queryable<Recruitment>().InnerJoin<JobType>((r, jt) => r.JobTypeId == jt.Id)
                         .Distinct()
                         .Select((r, jt) => new JobTypeDto { Id = jt.Id, Desc = jt.Desc })
                         .ToListAsync();
-
-            return result;
         }
         public async Task<List<RegionDto>> GetRecruitmentRegions()
         {
