@@ -312,10 +312,10 @@ public class ArticleContentPublishService : IContentPublishService
         db.Ado.BeginTran();
         try
         {
-            // 获取真实文章对象
-            var article = draftModel.CmsArticleId;
+            // 获取真实文章ID
+            var articleId = draftModel.CmsArticleId;
             // 如果文章Url发布记录为空，或者发布记录不存在则进行发布动作
-            if (!article.HasValue || !db.Queryable<Article>().Any(a => a.Id == article.Value))
+            if (!articleId.HasValue || !db.Queryable<Article>().Any(a => a.Id == articleId.Value))
             {
                 // IsDraft is changed only on the in-memory copy. The draft row in the database
                 // stays a draft.
@@ -347,7 +347,7 @@ public class ArticleContentPublishService : IContentPublishService
                 // live id, and CmsArticleId is cleared so the live row links to nothing.
                 draftModel.IsDraft = 0;
                 // 如果存在真实文章则重新覆盖
-                draftModel.Id = article.Value;
+                draftModel.Id = articleId.Value;
                 draftModel.CmsArticleId = null;
 
                 // 编辑
